@@ -1,0 +1,712 @@
+namespace Dal
+{
+	using Common;
+	using Mode;
+	using System;
+	using System.Collections.Generic;
+	using System.Diagnostics;
+	using System.IO;
+	using System.Net;
+	using System.Runtime.CompilerServices;
+	using System.Text;
+	using System.Threading;
+	
+	/// <summary>
+	/// Downloads one part of a video into savePath by splitting its byte range across maxThreadNum
+	/// threads, each fetching sub-ranges into temp files that are merged at the end.
+	/// </summary>
+	public class MulitThreadDownload
+	{
+		public delegate void System_Delegate_FilterURL(List<string> tempUrl, List<string> downUrls);
+		
+		private sealed class DownloadState
+		{
+			public MulitThreadDownload owner;
+			public long downloadLength;
+		}
+		
+		private sealed class ChunkWriter
+		{
+			public FileStream fileStream;
+			public MulitThreadDownload.DownloadState state;
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			internal void WriteToStream(Stream stream)
+			{
+				// Reads 10240 bytes at a time, so each pass through the throttles below adds at
+				// most 10 KB.
+				int num = 10240;
+				byte[] array = new byte[num];
+				int i = stream.Read(array, 0, num);
+				while (i > 0)
+				{
+					// Returning here leaves the chunk short, so the caller sees an incomplete
+					// length and treats it as not finished.
+					if (this.state.owner.isPause)
+					{
+						return;
+					}
+					// A limit of zero or below turns off the shared speed cap; only while it is on
+					// is the shared counter PublicVar.DownLength added to.
+					if (PublicConfig.NewMaxSpeed > 0f)
+					{
+						while (true)
+						{
+							// NewMaxSpeed is in megabytes, so a value of 2 blocks once the shared
+							// counter passes 2 * 1024 * 1024 = 2097152 bytes.
+							if (!(PublicVar.DownLength > PublicConfig.NewMaxSpeed * 1024f * 1024f))
+							{
+								break;
+							}
+							Thread.Sleep(100);
+						}
+						PublicVar.DownLength += i;
+					}
+					while (true)
+					{
+						// Blocks while DownLength is above 358400 bytes (350 KB); Thread_Timer
+						// zeroes it every second. This writer never adds to DownLength, so the
+						// wait only ends if something else raises it.
+						if (!(this.state.owner.DownLength > 358400L))
+						{
+							break;
+						}
+						Thread.Sleep(100);
+					}
+					// allDownloadSize is shared by all threads and drives Progress;
+					// state.downloadLength counts only the current chunk, so a retry can subtract
+					// it again.
+					this.state.owner.allDownloadSize += (long)i;
+					this.state.downloadLength += (long)i;
+					this.fileStream.Write(array, 0, i);
+					i = stream.Read(array, 0, num);
+				}
+			}
+		}
+		
+		public bool isPause;
+		
+		public bool isMerge;
+		
+		public bool isError;
+		
+		public bool isComplete;
+		
+		public bool isExit;
+		
+		public long allDownloadSize;
+		
+		public long fileSize;
+		
+		public int partIndex;
+		
+		public string errorMsg;
+		
+		private readonly Random Ran;
+		
+		private JJDownInfo Dinfo;
+		
+		private readonly string savePath;
+		
+		private readonly string logPath;
+		
+		private List<string> downloadTempFiles;
+		
+		private List<Thread> threads;
+		
+		private List<string> bakDownUrls;
+		
+		private readonly int maxThreadNum;
+		
+		private int completeThreadNum;
+		
+		private readonly object completeThreadNum_lock;
+		
+		private long DownLength;
+		
+		private List<FileStream> fileStreams;
+		
+		private static MulitThreadDownload.System_Delegate_FilterURL System_Delegate_FilterURL_Item;
+		
+		/// <summary>
+		/// Percentage from 0 to 100. Returns 0 while the size is still unknown, which also avoids
+		/// dividing by zero.
+		/// </summary>
+		public float Progress
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get
+			{
+				float result;
+				if (this.allDownloadSize == 0L || this.fileSize == 0L)
+				{
+					result = 0f;
+				}
+				else
+				{
+					// Example: 5 MB done of a 20 MB file gives 25.
+					result = (float)this.allDownloadSize / (float)this.fileSize * 100f;
+				}
+				return result;
+			}
+		}
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public MulitThreadDownload(string _savePath, JJDownInfo DInfo, int _partIndex = 0)
+		{
+			this.isPause = false;
+			this.isMerge = false;
+			this.isError = false;
+			this.isComplete = false;
+			this.isExit = false;
+			this.allDownloadSize = 0L;
+			this.fileSize = 0L;
+			this.partIndex = 0;
+			this.errorMsg = "";
+			this.Ran = new Random();
+			this.Dinfo = new JJDownInfo();
+			this.savePath = "";
+			this.logPath = "";
+			this.downloadTempFiles = new List<string>();
+			this.threads = new List<Thread>();
+			this.bakDownUrls = new List<string>();
+			this.maxThreadNum = PublicConfig.MaxDownThreadNum;
+			this.completeThreadNum = 0;
+			this.completeThreadNum_lock = new object();
+			this.DownLength = 0L;
+			this.fileStreams = new List<FileStream>();
+			this.partIndex = _partIndex;
+			this.Dinfo = DInfo;
+			this.savePath = _savePath;
+			// The log file is named after the target file, so two downloads of the same name share
+			// one log.
+			this.logPath = PublicConfig.LogDir + "\\" + new FileInfo(_savePath).Name + ".log";
+			// Raises the per-host connection cap so that parallel range requests to one mirror are
+			// not queued.
+			ServicePointManager.DefaultConnectionLimit = 1024;
+		}
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private void SetLog(string data)
+		{
+			try
+			{
+				File.AppendAllText(this.logPath, string.Format("[{0}] {1}\r\n", DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), data));
+			}
+			catch
+			{
+			}
+		}
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public void Start()
+		{
+			this.SetLog(string.Format("开始下载：{0}。", this.savePath));
+			new Thread(new ThreadStart(this.Thread_Timer))
+			{
+				IsBackground = true
+			}.Start();
+			new Thread(new ThreadStart(this.Thread_Start))
+			{
+				IsBackground = true
+			}.Start();
+		}
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public void Stop()
+		{
+			try
+			{
+				try
+				{
+					foreach (FileStream current in this.fileStreams)
+					{
+						try
+						{
+							current.Close();
+						}
+						catch
+						{
+						}
+					}
+					foreach (Thread current2 in this.threads)
+					{
+						try
+						{
+							current2.Abort();
+						}
+						catch
+						{
+						}
+					}
+				}
+				catch
+				{
+				}
+			}
+			finally
+			{
+				this.isExit = true;
+			}
+		}
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static void SetHeaderValue(WebHeaderCollection header, string name, string value)
+		{
+			System.Reflection.PropertyInfo property = typeof(WebHeaderCollection).GetProperty("InnerCollection", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+			if (property != null)
+			{
+				System.Collections.Specialized.NameValueCollection nameValueCollection = property.GetValue(header, null) as System.Collections.Specialized.NameValueCollection;
+				nameValueCollection[name] = value;
+			}
+		}
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private void Thread_Timer()
+		{
+			// Runs until the whole application exits, not only this download, and clears the
+			// per-second counter once a second.
+			while (!PublicVar.IsExit)
+			{
+				try
+				{
+					Thread.Sleep(1000);
+					this.DownLength = 0L;
+				}
+				catch
+				{
+				}
+			}
+		}
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private void Thread_Start()
+		{
+			// fileSize is reset to zero so that the first mirror that answers in
+			// System_Void_FilterURL sets it anew.
+			this.fileSize = 0L;
+			List<string> list = this.GetDownUrls();
+			StringBuilder stringBuilder = new StringBuilder();
+			foreach (string current in list)
+			{
+				stringBuilder.Append(current + "\r\n");
+			}
+			this.SetLog(string.Format("获取到可用下载地址：{0}", stringBuilder.ToString()));
+			FileInfo fileInfo = new FileInfo(this.savePath);
+			// If the list comes back empty, fileSize stays 0, so a zero-length file at savePath is
+			// taken as finished.
+			if (fileInfo.Exists && fileInfo.Length == this.fileSize)
+			{
+				this.allDownloadSize = this.fileSize;
+				// Waits a little over a second, likely for Thread_Timer's next cycle, before
+				// reporting completion.
+				Thread.Sleep(1100);
+				this.isComplete = true;
+				this.isExit = true;
+				this.SetLog("下载已经存在，直接返回。");
+			}
+			else
+			{
+				if (list.Count == 0)
+				{
+					this.errorMsg = "找不到可用的下载地址";
+					this.isError = true;
+					this.Stop();
+					this.isPause = true;
+					this.SetLog("找不到可用的下载地址");
+				}
+				else
+				{
+					if (Common.NewC.GetHardDiskFreeSpace(this.savePath) < this.fileSize)
+					{
+						this.errorMsg = Common.Language.GetMsg("磁盘空间不足。");
+						this.isError = true;
+						this.Stop();
+						this.isPause = true;
+					}
+					else
+					{
+						this.SetLog(string.Format("开启{0}个线程下载", this.maxThreadNum));
+						string text = Common.NewC.GetTempFilePath(this.Dinfo.Pinfo);
+						for (int i = 0; i < this.maxThreadNum; i++)
+						{
+							string text2 = string.Format("{0}.{1}.TD", text, i);
+							this.downloadTempFiles.Add(text2);
+							// Example: fileSize 1000 with 3 threads gives ranges 0-332, 333-665
+							// and 666-1000. Every range but the last ends on size/threads*(i+1)-1;
+							// the last takes the remainder.
+							long num = this.fileSize / (long)this.maxThreadNum;
+							long num2 = this.fileSize % (long)this.maxThreadNum;
+							List<long> list2 = new List<long>();
+							list2.Add((long)i * num);
+							if (this.maxThreadNum - 1 == i)
+							{
+								list2.Add((long)i * num + num + num2);
+							}
+							else
+							{
+								list2.Add((long)i * num + num - 1L);
+							}
+							long[] range = new long[]
+							{
+								list2[0],
+								list2[1]
+							};
+							this.SetLog(string.Format("线程范围{0}-{1}", list2[0], list2[1]));
+							Thread thread = new Thread(new ParameterizedThreadStart(this.Download))
+							{
+								IsBackground = true
+							};
+							this.threads.Add(thread);
+							thread.Start(new object[]
+							{
+								text2,
+								range
+							});
+							// Threads start one second apart, which spreads out the first requests
+							// to the mirrors.
+							Thread.Sleep(1000);
+						}
+					}
+				}
+			}
+		}
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private void System_Void_FilterURL(List<string> tempUrl, List<string> downUrls)
+		{
+			foreach (string current in tempUrl)
+			{
+				try
+				{
+					HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(current);
+					httpWebRequest.Timeout = 5000;
+					httpWebRequest.ReadWriteTimeout = 5000;
+					httpWebRequest.Referer = string.Format("http://www.bilibili.com/video/av{0}", this.Dinfo.Pinfo.Av);
+					httpWebRequest.UserAgent = PublicConfig.HTTP_UserAgent;
+					HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
+					// Only the first URL in the list may set fileSize. Any later URL is kept only
+					// if it reports that exact length, so mirrors serving a different file are
+					// dropped.
+					if (tempUrl.IndexOf(current) == 0 && this.fileSize == 0L)
+					{
+						this.fileSize = httpWebResponse.ContentLength;
+					}
+					if (httpWebResponse.ContentLength == this.fileSize)
+					{
+						downUrls.Add(current);
+					}
+					httpWebRequest.Abort();
+					httpWebResponse.Close();
+				}
+				catch
+				{
+				}
+			}
+		}
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private List<string> GetDownUrls()
+		{
+			List<string> result;
+			try
+			{
+				int num = 0;
+				BiliDownInfo biliDownInfo;
+				List<string> list;
+				List<string> downUrls;
+				while (true)
+				{
+					biliDownInfo = null;
+					// Tries at most 10 times in total. The counter is not reset on later loops, so
+					// once it reaches 10 a further pass reuses the null value and ends up in the
+					// catch.
+					while ((biliDownInfo == null || biliDownInfo.Durls.Count == 0) && num++ < 10)
+					{
+						biliDownInfo = Bilibili.GetDownInfo(this.Dinfo.Pinfo, this.Dinfo.Have1080P && this.Dinfo.Is1080P);
+						if (biliDownInfo.Durls.Count == 0)
+						{
+							Thread.Sleep(1000);
+						}
+					}
+					list = new List<string>();
+					downUrls = new List<string>();
+					List<string> list2 = new List<string>();
+					using (List<string>.Enumerator enumerator = biliDownInfo.Durls[this.partIndex].Urls.GetEnumerator())
+					{
+						while (enumerator.MoveNext())
+						{
+							string current = enumerator.Current;
+							// Hosts containing "upos-hz" are moved to the end of the list, so the
+							// other mirrors are tried first.
+							if (new Uri(current).Host.ToLower().Contains("upos-hz"))
+							{
+								list2.Add(current);
+							}
+							else
+							{
+								list.Add(current);
+							}
+						}
+					}
+					using (List<string>.Enumerator enumerator2 = list2.GetEnumerator())
+					{
+						while (enumerator2.MoveNext())
+						{
+							string current2 = enumerator2.Current;
+							list.Add(current2);
+						}
+					}
+					MulitThreadDownload.System_Delegate_FilterURL_Item = System_Void_FilterURL;
+					MulitThreadDownload.System_Delegate_FilterURL_Item(list, downUrls);
+					// If no mirror passes the check, the last good list is used. The loop repeats
+					// every 5 seconds until some list is non-empty.
+					if (downUrls.Count == 0)
+					{
+						downUrls = this.bakDownUrls;
+					}
+					else
+					{
+						this.bakDownUrls = downUrls;
+					}
+					if (downUrls.Count != 0)
+					{
+						break;
+					}
+					Thread.Sleep(5000);
+				}
+				Debug.WriteLine("重新获取的播放地址为：" + downUrls[0]);
+				result = downUrls;
+			}
+			catch
+			{
+				result = this.bakDownUrls;
+			}
+			return result;
+		}
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private void Download(object o)
+		{
+			string filePath = (o as object[])[0] as string;
+			long[] array = (o as object[])[1] as long[];
+			// The span is end minus start, so it is one less than the number of bytes in an
+			// inclusive range.
+			long num = array[1] - array[0];
+			long num2 = num;
+			// Chunk size comes from DLength in megabytes. For example, 1.5 gives 1572864 bytes for
+			// each sub-range.
+			long num3 = (long)(PublicConfig.DLength * 1024.0 * 1024.0);
+			List<string> list = new List<string>();
+			while (num2 > 0L)
+			{
+				if (this.isPause)
+				{
+					this.Stop();
+					return;
+				}
+				// The next chunk starts where the previous one ended; the final chunk is cut to
+				// the thread's last byte.
+				long num4 = num - num2 + num3 + array[0] - 1L;
+				if (num4 > array[1])
+				{
+					num4 = array[1];
+				}
+				long[] range = new long[]
+				{
+					num - num2 + array[0],
+					num4
+				};
+				num2 -= num3;
+				string text = string.Format("{0}.{1}_{2}.id", filePath.Replace(".TD", ""), range[0], range[1]);
+				list.Add(text);
+				// Fetches a fresh mirror list for every chunk, so each chunk may use a different
+				// host.
+				if (!this.DownloadForRestClient(this.GetDownUrls(), text, range))
+				{
+					this.errorMsg = "下载失败";
+					if (!this.isPause)
+					{
+						this.isError = true;
+					}
+					this.Stop();
+					this.isPause = true;
+					this.SetLog(string.Format("【{0}】下载错误次数超出最大限制次数。", filePath));
+					return;
+				}
+			}
+			this.MergeFile(filePath, list);
+			this.DownloadComplete();
+		}
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private bool DownloadForRestClient(List<string> downUrls, string filePath, long[] range)
+		{
+			MulitThreadDownload.DownloadState state = new MulitThreadDownload.DownloadState();
+			state.owner = this;
+			Common.NewC.CheckDownloadDir(filePath);
+			bool result;
+			if (downUrls.Count == 0)
+			{
+				this.SetLog("地址无法下载");
+				result = false;
+			}
+			else
+			{
+				if (this.isPause)
+				{
+					result = false;
+				}
+				else
+				{
+					long num = range[1] - range[0];
+					state.downloadLength = 0L;
+					int num2 = 0;
+					while (state.downloadLength < num)
+					{
+						MulitThreadDownload.ChunkWriter writer = new MulitThreadDownload.ChunkWriter();
+						writer.state = state;
+						// Undoes the progress added by a failed attempt before the retry, so
+						// Progress does not count those bytes twice.
+						this.allDownloadSize -= writer.state.downloadLength;
+						writer.state.downloadLength = 0L;
+						FileInfo fileInfo = new FileInfo(filePath);
+						// A file holding exactly the inclusive range length (span + 1) is taken as
+						// done from an earlier run and is skipped.
+						if (fileInfo.Exists && fileInfo.Length == num + 1L)
+						{
+							this.allDownloadSize += fileInfo.Length;
+							this.SetLog(string.Format("【{0}】已存在，且大小正确，不需要重新下载。", filePath));
+							result = true;
+							return result;
+						}
+						writer.fileStream = new FileStream(filePath, FileMode.Create);
+						this.fileStreams.Add(writer.fileStream);
+						RestSharp.RestClient restClient = new RestSharp.RestClient(downUrls[0])
+						{
+							ReadWriteTimeout = 15000,
+							Timeout = 15000,
+							UserAgent = "bilili_live/20170301"
+						};
+						RestSharp.RestRequest restRequest = new RestSharp.RestRequest(RestSharp.Method.GET);
+						restRequest.AddHeader("Referer", string.Format("http://www.bilibili.com/video/av{0}", this.Dinfo.Pinfo.Av));
+						restRequest.AddHeader("Range", string.Format("bytes={0}-{1}", range[0], range[1]));
+						restRequest.ResponseWriter = new Action<Stream>(writer.WriteToStream);
+						RestSharp.IRestResponse restResponse = restClient.Execute(restRequest);
+						writer.fileStream.Close();
+						if (this.isPause)
+						{
+							result = false;
+							return result;
+						}
+						new FileInfo(filePath);
+						// Both the inclusive length and a length one byte short are accepted as
+						// complete.
+						if (writer.state.downloadLength == num + 1L || writer.state.downloadLength == num)
+						{
+							this.SetLog(string.Format("【{0}】下载完成且大小正确。", filePath));
+							result = true;
+							return result;
+						}
+						// After MaxDownloadErrorNum + 1 failed attempts, the chunk is given up.
+						if (num2++ >= PublicConfig.MaxDownloadErrorNum)
+						{
+							this.SetLog(string.Format("【{0}】下载错误次数超出最大限制次数{1}。", filePath, PublicConfig.MaxDownloadErrorNum));
+							result = false;
+							return result;
+						}
+						// Moves the failed mirror to the back, so the next attempt uses a
+						// different host.
+						string text = downUrls[0];
+						downUrls.Remove(text);
+						downUrls.Add(text);
+						Thread.Sleep(1000);
+					}
+					this.SetLog(string.Format("【{0}】下载错误次数{1}超出最大限制次数{2}。", filePath, num2, PublicConfig.MaxDownloadErrorNum));
+					if (num2 % 5 == 0)
+					{
+						downUrls = this.GetDownUrls();
+						this.SetLog("尾次重新获取可用下载地址");
+					}
+					result = false;
+				}
+			}
+			return result;
+		}
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private void DownloadComplete()
+		{
+			this.SetLog("某一线程下载完成");
+			lock (this.completeThreadNum_lock)
+			{
+				// The last thread to finish does the final merge. Holding the lock makes sure only
+				// one thread does it.
+				if (++this.completeThreadNum == this.maxThreadNum)
+				{
+					this.MergeFile(this.savePath, this.downloadTempFiles);
+					this.isComplete = true;
+					this.isExit = true;
+					this.SetLog("所有线程下载完成");
+				}
+			}
+		}
+		
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private void MergeFile(string savePath, List<string> fileList)
+		{
+			Common.NewC.CheckDownloadDir(savePath);
+			FileInfo fileInfo = new FileInfo(savePath);
+			if (!fileInfo.Directory.Exists)
+			{
+				fileInfo.Directory.Create();
+			}
+			Stream stream = new FileStream(savePath, FileMode.Create);
+			using (BinaryWriter binaryWriter = new BinaryWriter(stream))
+			{
+				foreach (string current in fileList)
+				{
+					// Keeps retrying a part that is locked by another handle, waiting 1 second
+					// each time, until the application exits. On exit, that part is left out of
+					// the merge.
+					while (!PublicVar.IsExit)
+					{
+						try
+						{
+							using (FileStream fileStream = new FileStream(current, FileMode.Open))
+							{
+								using (BinaryReader binaryReader = new BinaryReader(fileStream))
+								{
+									// Reads the whole part into memory in one call. The cast to
+									// int limits a part to 2 GB.
+									binaryWriter.Write(binaryReader.ReadBytes((int)fileStream.Length));
+									binaryReader.Close();
+								}
+								fileStream.Close();
+							}
+							try
+							{
+								File.Delete(current);
+							}
+							catch (Exception ex)
+							{
+								// A failed delete only leaves the part file on disk; the merged
+								// data has already been written.
+								this.SetLog(string.Format("{0}-文件正在释放中{1}，等待1秒后继续", ex.Message.ToString(), current));
+							}
+							break;
+						}
+						catch (Exception ex2)
+						{
+							GC.Collect();
+							GC.Collect();
+							Thread.Sleep(1000);
+							this.SetLog(string.Format("{0}-文件正在被使用中{1}，等待1秒后继续", ex2.Message.ToString(), current));
+						}
+					}
+				}
+				binaryWriter.Close();
+				this.SetLog(string.Format("{0}-合并文件完成", savePath));
+			}
+		}
+	}
+}
