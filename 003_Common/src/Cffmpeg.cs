@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Diagnostics;
-using Str = btFy13pd5uf4WC4h18.kgbOBx7BanbFa22Hp9;
+using Str = Lookup.StringLookup;
 
 namespace Common
 {

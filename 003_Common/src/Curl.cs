@@ -4,7 +4,7 @@ using System.Linq;
 using System.Diagnostics;
 using System.Windows.Forms;
 using System.Net;
-using Str = btFy13pd5uf4WC4h18.kgbOBx7BanbFa22Hp9;
+using Str = Lookup.StringLookup;
 
 namespace Common
 {

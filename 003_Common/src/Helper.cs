@@ -9,7 +9,7 @@ namespace Common
         {
             try
             {
-                string url = string.Format("{0}://comment.bilibili.com/{1}.xml", PublicConfig.HttpProt, cid);
+                string url = string.Format("{0}comment.bilibili.com/{1}.xml", PublicConfig.HttpProt, cid);
                 string XMLvalue = NewC.GET_HTTP(url, "", false);
                 System.IO.File.WriteAllText(saveFilePath, XMLvalue, System.Text.Encoding.UTF8);
                 GetAss(saveFilePath);

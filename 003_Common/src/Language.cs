@@ -33,16 +33,15 @@ namespace Common
             {
                 if (first)
                     Init();
-                ConfigurationManager.AppSettings["language"] = Langs.Default;
 
                 if (!language.ContainsKey(PublicConfig.Language))
-                    return language[ConfigurationManager.AppSettings["language"]][Key].Replace("\\n", "\n");
+                    return language[ConfigurationManager.AppSettings["language"] ?? Langs.Default][Key].Replace("\\n", "\n");
                 else
                 {
                     if (language[PublicConfig.Language].ContainsKey(Key))
                         return language[PublicConfig.Language][Key].Replace("\\n", "\n");
                     else
-                        return language[ConfigurationManager.AppSettings["language"]][Key].Replace("\\n", "\n");
+                        return language[ConfigurationManager.AppSettings["language"] ?? Langs.Default][Key].Replace("\\n", "\n");
                 }
             }
             catch { }

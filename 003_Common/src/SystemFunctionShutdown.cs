@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
-using Str = btFy13pd5uf4WC4h18.kgbOBx7BanbFa22Hp9;
+using Str = Lookup.StringLookup;
 
 namespace Common
 {

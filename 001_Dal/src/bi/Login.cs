@@ -98,11 +98,10 @@ namespace Dal.bi
                 using (StreamReader reader = new StreamReader(res.GetResponseStream(), Encoding.Default))
                 {
                     string txt = reader.ReadToEnd();
-                    // The "hash" field is returned as the method result and the "key" field goes
-                    // out through the hash parameter, so the caller's names are swapped against
-                    // the JSON.
-                    string result = NewC.GetString(txt, "hash\":", ",", false);
-                    hash = NewC.GetString(txt, "\"key\":\"", "}", false);
+                    // The "key" field is returned as the method result and the "hash" field goes
+                    // out through the hash parameter.
+                    hash = NewC.GetString(txt, "hash\":", ",", false);
+                    string result = NewC.GetString(txt, "\"key\":\"", "}", false);
                     // Cookies are merged after both fields are read, so a parse exception leaves
                     // the session cookie unchanged.
                     SetCookie(res.Cookies);

@@ -47,7 +47,7 @@ namespace Dal.bi
                 {
                     // The coin log reply gives the B-coin balance and membership fields; nav gives
                     // the profile and level.
-                    string bag_obj = Common.NewC.GET_HTTP("https://api.bilibili.com/x/member/web/coin/log", PublicConfig.BilibiliCookie, false);
+                    string bag_obj = Common.NewC.GET_HTTP(string.Format("{0}api.bilibili.com/x/member/web/coin/log", PublicConfig.HttpProt), PublicConfig.BilibiliCookie, false);
                     Dictionary<string, object> bag_obj_json = Common.JsonToDictionary.JSONToObject<Dictionary<string, object>>(bag_obj);
 
                     string http_str = Common.NewC.GET_HTTP(string.Format("{0}api.bilibili.com/x/web-interface/nav", PublicConfig.HttpProt), PublicConfig.BilibiliCookie, false);

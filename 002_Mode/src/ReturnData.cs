@@ -1,0 +1,9 @@
+namespace Mode
+{
+    public class ReturnData
+    {
+        public int Code { get; set; }
+        public string Msg { get; set; }
+        public string Data { get; set; }
+    }
+}
