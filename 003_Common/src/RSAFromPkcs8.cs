@@ -33,7 +33,8 @@ namespace Common
             byte[] der = Convert.FromBase64String(Regex.Replace(body, "[^A-Za-z0-9+/=]", ""));
             int pos = 0;
             ReadTag(der, ref pos, 0x30);
-            pos += ReadTag(der, ref pos, 0x30); // the algorithm identifier
+            int algorithm = ReadTag(der, ref pos, 0x30);
+            pos += algorithm;
             ReadTag(der, ref pos, 0x03);
             pos++; // the bit string's count of unused bits
             ReadTag(der, ref pos, 0x30);
