@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Threading;
@@ -41,6 +42,25 @@ namespace Tests
             byte[] served = new WebClient().DownloadData(stand.Service + "video/main/300.flv");
             Assert.Equal(400000, served.Length);
             Assert.Equal(served, File.ReadAllBytes(savePath));
+        }
+
+        [Fact]
+        public void SpeedCapSlowsButDoesNotStopTheDownload()
+        {
+            PublicConfig.MaxDownThreadNum = 2;
+            PublicConfig.NewMaxSpeed = 0.05f; // 52428 bytes a second for all downloads
+            Stopwatch watch = Stopwatch.StartNew();
+            try
+            {
+                MulitThreadDownload download = Run(Path.Combine(Stand.Dir, "capped.flv"), 100);
+
+                Assert.True(download.isComplete, download.errorMsg);
+                Assert.True(watch.Elapsed.TotalSeconds >= 3, watch.Elapsed.ToString());
+            }
+            finally
+            {
+                PublicConfig.NewMaxSpeed = 0;
+            }
         }
 
         [Fact]

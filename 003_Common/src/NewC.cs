@@ -100,7 +100,7 @@ namespace Common
                 Directory.CreateDirectory(dir);
         }
 
-        /// <summary>Free bytes on the drive that holds Path.</summary>
+        /// <summary>Free bytes on the drive that holds FilePath.</summary>
         public static long GetHardDiskFreeSpace(string FilePath)
         {
             return new DriveInfo(Path.GetPathRoot(Path.GetFullPath(FilePath))).AvailableFreeSpace;
