@@ -149,8 +149,7 @@ class Handler(BaseHTTPRequestHandler):
         for name, value in headers:
             self.send_header(name, value)
         self.end_headers()
-        if self.command != 'HEAD':
-            self.wfile.write(body)
+        self.wfile.write(body)
 
     def signed_in(self):
         found = re.search(r'SESSDATA=([0-9a-f]+)', self.headers.get('Cookie', ''))
@@ -159,8 +158,6 @@ class Handler(BaseHTTPRequestHandler):
 
     def do_GET(self):
         self.route({})
-
-    do_HEAD = do_GET
 
     def do_POST(self):
         length = int(self.headers.get('Content-Length') or 0)

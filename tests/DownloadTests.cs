@@ -48,7 +48,7 @@ namespace Tests
         public void SpeedCapSlowsButDoesNotStopTheDownload()
         {
             PublicConfig.MaxDownThreadNum = 2;
-            PublicConfig.NewMaxSpeed = 0.05f; // 52428 bytes a second for all downloads
+            PublicConfig.NewMaxSpeed = 0.02f; // about 20 KB a second for all downloads
             Stopwatch watch = Stopwatch.StartNew();
             try
             {
