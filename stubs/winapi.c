@@ -33,6 +33,12 @@ int OpenProcessToken(void *process, int access, void **token)
     return 1;
 }
 
+int CloseHandle(void *handle)
+{
+    record("CloseHandle");
+    return 1;
+}
+
 int LookupPrivilegeValue(const char *host, const char *name, int64_t *luid)
 {
     record("LookupPrivilegeValue %s", name ? name : "");

@@ -35,6 +35,10 @@ namespace Tests
             Assert.Equal("Tags", Language.GetMsg("Labels"));
             PublicConfig.Language = "no such language";
             Assert.Equal("标签", Language.GetMsg("Labels"));
+            PublicConfig.Language = Langs.Ja_JP;
+            Assert.NotEqual(Language.GetMsg("target.linux"), Language.GetMsg("target.both"));
+            PublicConfig.Language = Langs.Zh_HK;
+            Assert.DoesNotContain("無法移除", Language.GetMsg("This action will remove all albums and comments without possibility ."));
             string written = File.ReadAllText(Path.Combine(PublicConfig.LanguageDir, Langs.En_US + ".json"));
             Assert.Equal("Save", JsonToDictionary.JSONToObject<Dictionary<string, string>>(written)["common.save"]);
         }

@@ -35,9 +35,8 @@ namespace Common
                 {
                     TimeOut = 60 * 1000 * 1 + 40 * 1000;
                 }
-                // A timed-out run is not killed. The loop starts another run with 600 ms more
-                // allowed time and keeps going until one run finishes in time; there is no retry
-                // limit.
+                // A timed-out run is killed. The loop starts another run with 600 ms more allowed
+                // time and keeps going until one run finishes in time; there is no retry limit.
                 while (true)
                 {
                     // A random suffix gives each attempt its own list file, so a run still going
@@ -55,14 +54,21 @@ namespace Common
                     p.Start();
                     if (!p.WaitForExit(TimeOut))
                     {
+                        try { p.Kill(); } catch { }
+                        p.Close();
+                        try { System.IO.File.Delete(FileIndexPath); } catch { }
                         TimeOut = TimeOut + 600;
                         continue;
                     }
                     else
                     {
+                        int exitCode = p.ExitCode;
                         p.Close();
-                        // Inputs are removed only after a run ends within the time limit, so a
-                        // slow run never loses its sources. Deletion failures are ignored.
+                        try { System.IO.File.Delete(FileIndexPath); } catch { }
+                        if (exitCode != 0) return false;
+                        // Inputs are removed only after a run ends within the time limit and
+                        // without error, so a slow or failed run never loses its sources. Deletion
+                        // failures are ignored.
                         if (delFiles)
                         {
                             foreach (string item in Files)
@@ -83,8 +89,8 @@ namespace Common
             }
             catch
             {
-                // Returns false only when an exception occurs, for example from file writing or
-                // process start. A non-zero FFmpeg exit code still returns true.
+                // Returns false when FFmpeg exits with an error or an exception occurs, for example
+                // from file writing or process start.
                 return false;
             }
             finally
@@ -144,9 +150,9 @@ namespace Common
                     if (!p.WaitForExit(TimeOut))
                     {
                         TimeOut = TimeOut + 600;
-                        // Process names carry no extension, so the suffix is removed from the
-                        // copy's file name before the lookup by name.
-                        Kill(fp.Replace(Str.ol99ukmDA(25190), string.Empty));
+                        // Process names carry no folder and no extension, so the suffix is removed
+                        // from the copy's file name before the lookup by name.
+                        Kill(System.IO.Path.GetFileName(fp).Replace(Str.ol99ukmDA(25190), string.Empty));
                         continue;
                     }
                     else
@@ -185,9 +191,13 @@ namespace Common
                 p.Start();
                 // No time limit here, so a stalled FFmpeg blocks the caller indefinitely.
                 p.WaitForExit();
+                int exitCode = p.ExitCode;
                 p.Close();
-                // The pauses give the finished process time to release its file handles before the
-                // original is replaced. Any failure is swallowed and the file stays unchanged.
+                // The original is replaced only when FFmpeg ended without error and wrote the new
+                // file. The pauses give the finished process time to release its file handles
+                // before the original is replaced. Any failure is swallowed and the file stays
+                // unchanged.
+                if (exitCode != 0 || !System.IO.File.Exists(tmpPath)) return;
                 System.Threading.Thread.Sleep(2000);
                 System.IO.File.Delete(FilePath);
                 System.Threading.Thread.Sleep(1000);
@@ -218,6 +228,7 @@ namespace Common
                 p.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 p.Start();
                 p.WaitForExit();
+                int exitCode = p.ExitCode;
                 p.Close();
                 System.Threading.Thread.Sleep(2000);
                 try
@@ -226,9 +237,9 @@ namespace Common
                 }
                 catch
                 { }
-                // The FLV source is deleted whether or not the conversion produced output, as long
-                // as no exception was raised before this line.
-                System.IO.File.Delete(FlvFilePath);
+                // The FLV source is deleted only when FFmpeg ended without error and wrote the MP4.
+                if (exitCode == 0 && System.IO.File.Exists(Mp4FilePath))
+                    System.IO.File.Delete(FlvFilePath);
             }
             catch
             { }

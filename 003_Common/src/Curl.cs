@@ -30,6 +30,7 @@ namespace Common
             p.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
             p.Start();
             p.WaitForExit();
+            p.Close();
         }
 
         static Random Ran = new Random();
@@ -84,7 +85,6 @@ namespace Common
                     if (!p.WaitForExit(tm))
                     {
                         SetLog(string.Format(Str.ol99ukmDA(26106), count + 1), _av, _p, _type);
-                        p.Close();
                         count++;
                     }
                     try
@@ -97,6 +97,7 @@ namespace Common
                     {
 
                     }
+                    p.Close();
                     sca = new System.IO.FileInfo(FilePath);
                     if (!sca.Exists || sca.Length - 1 != Range[1] - Range[0])
                     {
@@ -115,13 +116,14 @@ namespace Common
                                 {
                                     // With forced mode on and 3 or more failures, an existing file
                                     // in the folder with the item's prefix and length Range[1] −
-                                    // Range[0] is copied in as the chunk.
-                                    if (fi.Name.StartsWith(string.Format(Str.ol99ukmDA(26182), _av, _p, _type)) && fi.Length == Range[1] - Range[0])
+                                    // Range[0] + 1 is copied in as the chunk.
+                                    if (fi.Name.StartsWith(string.Format(Str.ol99ukmDA(26182), _av, _p, _type)) && fi.Length == Range[1] - Range[0] + 1)
                                     {
                                         try
                                         {
                                             sca.Delete();
                                             fi.CopyTo(FilePath);
+                                            return true;
                                         }
                                         catch
                                         {

@@ -67,10 +67,10 @@ namespace Common
                     {
                         _DownListInfo.Add(Info);
                     }
+                    // Saving happens inside the lock, so a concurrent Set cannot change the list
+                    // while it is being serialized. Any failure is dropped by Save.
+                    Save();
                 }
-                // Saving happens outside the lock, so a concurrent Set can change the list while
-                // it is being serialized. Any failure is dropped by Save.
-                Save();
             }
         }
 

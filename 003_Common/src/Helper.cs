@@ -32,6 +32,7 @@ namespace Common
                 DmProc.StartInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
                 DmProc.Start();
                 DmProc.WaitForExit();
+                DmProc.Close();
             }
             catch { }
         }

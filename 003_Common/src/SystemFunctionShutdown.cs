@@ -32,6 +32,9 @@ namespace Common
         [DllImport("advapi32.dll", ExactSpelling = true, SetLastError = true)]
         private static extern bool OpenProcessToken(IntPtr h, int acc, ref IntPtr phtok);
 
+        [DllImport("kernel32.dll", ExactSpelling = true, SetLastError = true)]
+        private static extern bool CloseHandle(IntPtr h);
+
         [DllImport("advapi32.dll", SetLastError = true)]
         private static extern bool LookupPrivilegeValue(string host, string name, ref long pluid);
 
@@ -67,6 +70,7 @@ namespace Common
             // as ExitWindowsEx doing nothing.
             ok = AdjustTokenPrivileges(htok, false, ref tp, 0, IntPtr.Zero, IntPtr.Zero);
             ok = ExitWindowsEx(DoFlag, 0);
+            CloseHandle(htok);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -151,7 +151,7 @@ namespace Common.lang
             { "label.runType", "実行形態" },
             { "target.window", "Windowsのみ" },
             { "target.linux", "Linuxのみ" },
-            { "target.both", "Linuxのみ" },
+            { "target.both", "WindowsとLinuxの両方" },
             { "query.prefix", "?" },
             { "msg.header", "【メッセージ】" },
             { "ph.response.backup.log", "※webでは手動でファイルを消して下さい。" },

@@ -125,7 +125,7 @@ namespace Common.lang
                     { "Can not parse \"Access-Control-Allow-Methods\"", "無法解析“Access-Control-Allow-Methods”"},
                     { "Can not parse \"Access-Control-Allow-Origin\"", "無法解析“Access-Control-Allow-Origin”"},
                     { "Because I can't yet retrieve files that are themselves behind an CloudFlare DDos protection .", "因為我還不能檢索自身的文件背後有一個雲耀光DDos保護。"},
-                    { "This action will remove all albums and comments without possibility .","此操作將無法移除所有的相簿和評論。"},
+                    { "This action will remove all albums and comments without possibility .","此操作將移除所有的相簿和評論，且無法復原。"},
                     { "Setup user plate for [{0}] done.", "為 [{0}] 設定使用者板面。"},
                     { "Setup user plate for {0} failed.", "為 [{0}] 設定使用者板面失敗。"},
                     { "More", "更多" },
