@@ -128,10 +128,9 @@ def new_session():
     token = secrets.token_hex(16)
     with LOCK:
         SESSIONS[token] = MID
-    # One cookie a header; the attribute last, so that a client that splits the joined
-    # headers on ";" meets each name first.
-    return [('Set-Cookie', 'DedeUserID=%d; Secure' % MID), ('Set-Cookie', 'SESSDATA=%s; Secure' % token),
-            ('Set-Cookie', 'bili_jct=%s; Secure' % secrets.token_hex(16))]
+    # One cookie a header, each with its Path attribute.
+    return [('Set-Cookie', 'DedeUserID=%d; Path=/' % MID), ('Set-Cookie', 'SESSDATA=%s; Path=/' % token),
+            ('Set-Cookie', 'bili_jct=%s; Path=/' % secrets.token_hex(16))]
 
 
 class Handler(BaseHTTPRequestHandler):
@@ -152,9 +151,10 @@ class Handler(BaseHTTPRequestHandler):
         self.wfile.write(body)
 
     def signed_in(self):
-        found = re.search(r'SESSDATA=([0-9a-f]+)', self.headers.get('Cookie', ''))
+        pairs = (pair.strip().partition('=') for pair in self.headers.get('Cookie', '').split(';'))
+        tokens = [value for name, _, value in pairs if name == 'SESSDATA']
         with LOCK:
-            return found is not None and found.group(1) in SESSIONS
+            return any(token in SESSIONS for token in tokens)
 
     def do_GET(self):
         self.route({})
@@ -231,6 +231,8 @@ class Handler(BaseHTTPRequestHandler):
             return self.reply(200, {'code': -2, 'status': False, 'data': -2, 'message': 'key expired'})
         if not state:
             return self.reply(200, {'code': -4, 'data': -4})
+        with LOCK:
+            QR_KEYS.pop(form['oauthKey'], None)  # a key signs in once
         self.reply(200, {'code': 0, 'status': True, 'data': {'url': base}}, headers=new_session())
 
     def login(self, path, query, form, base):

@@ -1,6 +1,9 @@
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Net;
+using System.Reflection;
+using System.Text.RegularExpressions;
 using Common;
 using Dal.bi;
 using Mode;
@@ -15,11 +18,16 @@ namespace Tests
         {
             File.Delete(PublicConfig.BilibiliCookieFilePath);
             PublicConfig.BilibiliCookie = "";
+            foreach (string name in new[] { "StrCookie", "sid" }) // as when the program starts
+                typeof(Login).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, "");
         }
 
         private static void AssertSignedIn()
         {
-            Assert.Contains("SESSDATA=", PublicConfig.BilibiliCookie);
+            string[] pairs = PublicConfig.BilibiliCookie.Split(';').Select(pair => pair.Trim()).ToArray();
+            Assert.Matches("^sid=[0-9a-f]+$", pairs[0]);
+            Assert.Contains("DedeUserID=10001", pairs);
+            Assert.Contains(pairs, pair => Regex.IsMatch(pair, "^SESSDATA=[0-9a-f]{32}$"));
             Assert.Equal(PublicConfig.BilibiliCookie, Aes.Decrypt_AES(File.ReadAllText(PublicConfig.BilibiliCookieFilePath)));
         }
 
@@ -36,6 +44,7 @@ namespace Tests
             new WebClient().DownloadString(url); // the phone confirms
             Assert.Contains("\"code\":0", Login.GetLoginInfoHeart());
             AssertSignedIn();
+            Assert.Equal("-2", Login.GetLoginInfoHeart()); // the key is spent
         }
 
         [Fact]

@@ -59,13 +59,12 @@ namespace Dal
 							}
 							Thread.Sleep(100);
 						}
-						PublicVar.DownLength += i;
+						Interlocked.Add(ref PublicVar.DownLength, (long)i);
 					}
 					while (true)
 					{
 						// Blocks while DownLength is above 358400 bytes (350 KB); Thread_Timer
-						// zeroes it every second. This writer never adds to DownLength, so the
-						// wait only ends if something else raises it.
+						// zeroes it every second, and this writer adds what it reads.
 						if (!(this.state.owner.DownLength > 358400L))
 						{
 							break;
@@ -75,7 +74,8 @@ namespace Dal
 					// allDownloadSize is shared by all threads and drives Progress;
 					// state.downloadLength counts only the current chunk, so a retry can subtract
 					// it again.
-					this.state.owner.allDownloadSize += (long)i;
+					Interlocked.Add(ref this.state.owner.DownLength, (long)i);
+					Interlocked.Add(ref this.state.owner.allDownloadSize, (long)i);
 					this.state.downloadLength += (long)i;
 					this.fileStream.Write(array, 0, i);
 					i = stream.Read(array, 0, num);
@@ -125,6 +125,7 @@ namespace Dal
 		
 		private List<FileStream> fileStreams;
 		
+		[ThreadStatic]
 		private static MulitThreadDownload.System_Delegate_FilterURL System_Delegate_FilterURL_Item;
 		
 		/// <summary>
@@ -218,6 +219,7 @@ namespace Dal
 			{
 				try
 				{
+					lock (this.fileStreams)
 					foreach (FileStream current in this.fileStreams)
 					{
 						try
@@ -263,9 +265,9 @@ namespace Dal
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void Thread_Timer()
 		{
-			// Runs until the whole application exits, not only this download, and clears the
-			// per-second counter once a second.
-			while (!PublicVar.IsExit)
+			// Runs until this download or the whole application exits, and clears the per-second
+			// counter once a second.
+			while (!PublicVar.IsExit && !this.isExit)
 			{
 				try
 				{
@@ -292,9 +294,8 @@ namespace Dal
 			}
 			this.SetLog(string.Format("获取到可用下载地址：{0}", stringBuilder.ToString()));
 			FileInfo fileInfo = new FileInfo(this.savePath);
-			// If the list comes back empty, fileSize stays 0, so a zero-length file at savePath is
-			// taken as finished.
-			if (fileInfo.Exists && fileInfo.Length == this.fileSize)
+			// An existing file is taken as finished only when a mirror answered with its length.
+			if (list.Count > 0 && fileInfo.Exists && fileInfo.Length == this.fileSize)
 			{
 				this.allDownloadSize = this.fileSize;
 				// Waits a little over a second, likely for Thread_Timer's next cycle, before
@@ -567,19 +568,20 @@ namespace Dal
 						writer.state = state;
 						// Undoes the progress added by a failed attempt before the retry, so
 						// Progress does not count those bytes twice.
-						this.allDownloadSize -= writer.state.downloadLength;
+						Interlocked.Add(ref this.allDownloadSize, -writer.state.downloadLength);
 						writer.state.downloadLength = 0L;
 						FileInfo fileInfo = new FileInfo(filePath);
 						// A file holding exactly the inclusive range length (span + 1) is taken as
 						// done from an earlier run and is skipped.
 						if (fileInfo.Exists && fileInfo.Length == num + 1L)
 						{
-							this.allDownloadSize += fileInfo.Length;
+							Interlocked.Add(ref this.allDownloadSize, fileInfo.Length);
 							this.SetLog(string.Format("【{0}】已存在，且大小正确，不需要重新下载。", filePath));
 							result = true;
 							return result;
 						}
 						writer.fileStream = new FileStream(filePath, FileMode.Create);
+						lock (this.fileStreams)
 						this.fileStreams.Add(writer.fileStream);
 						RestSharp.RestClient restClient = new RestSharp.RestClient(downUrls[0])
 						{

@@ -43,7 +43,10 @@ namespace Dal.bi
             // The random rnd value makes each URL unique so no cached response is reused; only the
             // cookies from this call are kept, the body is read and discarded.
             HttpWebRequest req = (HttpWebRequest)WebRequest.Create(string.Format("{0}passport.bilibili.com/login?act=getkey&rnd=", PublicConfig.HttpProt) + new Random().NextDouble().ToString());
-            req.Headers.Add("Cookie", StrCookie);
+            // With no cookie yet, a CookieContainer is attached so res.Cookies gets filled and
+            // SetCookie can pick up the sid.
+            if (StrCookie == "") req.CookieContainer = new CookieContainer();
+            else req.Headers.Add("Cookie", StrCookie);
             using (HttpWebResponse res = (HttpWebResponse)req.GetResponse())
             {
                 using (StreamReader reader = new StreamReader(res.GetResponseStream(), Encoding.Default))
@@ -80,7 +83,7 @@ namespace Dal.bi
             }
             // StrCookie is rebuilt from sid and DedeUserID only; when DedeUserID is absent it is
             // written with an empty value, and any other cookie added earlier is dropped here.
-            StrCookie = string.Format("sid={0}; DedeUserID={1}", sid, _DedeUserID);
+            StrCookie = string.Format("sid={0}; DedeUserID={1};", sid, _DedeUserID);
         }
 
         /// <summary>
@@ -157,11 +160,13 @@ namespace Dal.bi
             using (HttpWebResponse res = (HttpWebResponse)req.GetResponse())
             {
                 Stream res_stream = res.GetResponseStream();
-                Image img = Image.FromStream(res_stream);//二进制流为img
-                SetCookie(res.Cookies);
-                // The image is copied into a new Bitmap because an Image read from a stream needs
-                // that stream to stay open, and it closes with the response.
-                return new Bitmap(img);
+                using (Image img = Image.FromStream(res_stream))//二进制流为img
+                {
+                    SetCookie(res.Cookies);
+                    // The image is copied into a new Bitmap because an Image read from a stream
+                    // needs that stream to stay open, and it closes with the response.
+                    return new Bitmap(img);
+                }
             }
         }
 
@@ -193,6 +198,7 @@ namespace Dal.bi
                 // The code is drawn at a fixed 171 pixels with a two-module quiet zone; a smaller
                 // margin makes scanning less reliable.
                 new GraphicsRenderer(new FixedCodeSize(171, QuietZoneModules.Two), Brushes.Black, Brushes.White).WriteToStream(qrCode.Matrix, ImageFormat.Png, stream);
+                stream.Position = 0;
 
                 return new Bitmap(stream);
             }
@@ -239,14 +245,16 @@ namespace Dal.bi
                 {
                     string retString = sr.ReadToEnd();
                     Dictionary<string, object> jo_obj = JsonToDictionary.JSONToObject<Dictionary<string, object>>(retString);
-                    // Code -4 means the scan is not finished yet; the data value is returned and
-                    // no cookie is stored, so the caller keeps polling.
-                    if (jo_obj["code"].ToString() == "-4")
+                    // Any code but 0 (-4: the scan is not finished yet) means no login; the data
+                    // value is returned and no cookie is stored, so the caller keeps polling.
+                    if (jo_obj["code"].ToString() != "0")
                     {
                         return jo_obj["data"].ToString();
                     }
                     //保存返回的Cookies
-                    string[] _sa = myWebResponse.Headers["Set-Cookie"].ToString().Replace("HttpOnly", "").Split(';');
+                    // Several cookies folded into one header are parted by ",", so both ";" and ","
+                    // end a pair.
+                    string[] _sa = myWebResponse.Headers["Set-Cookie"].ToString().Replace("HttpOnly", "").Split(';', ',');
                     foreach (string _s in _sa)
                     {
                         try
@@ -381,7 +389,7 @@ namespace Dal.bi
                     }
 
                     //保存返回的Cookies
-                    string[] _sa = myWebResponse.Headers["Set-Cookie"].ToString().Replace("HttpOnly", "").Split(';');
+                    string[] _sa = myWebResponse.Headers["Set-Cookie"].ToString().Replace("HttpOnly", "").Split(';', ',');
                     foreach (string _s in _sa)
                     {
                         try
@@ -399,8 +407,8 @@ namespace Dal.bi
                             {
                                 continue;
                             }
-                            // "Secure, " is removed because several cookies folded into one header
-                            // leave that attribute in front of the next cookie's name.
+                            // Several cookies folded into one header are parted by "," as well
+                            // as ";", so no attribute stays in front of the next cookie's name.
                             StrCookie += string.Format("{0}={1};", _ss[0].Trim().Replace("Secure, ", ""), _ss[1].Trim());
                         }
                         catch { }
