@@ -409,7 +409,7 @@ namespace Dal.bi
                             }
                             // Several cookies folded into one header are parted by "," as well
                             // as ";", so no attribute stays in front of the next cookie's name.
-                            StrCookie += string.Format("{0}={1};", _ss[0].Trim().Replace("Secure, ", ""), _ss[1].Trim());
+                            StrCookie += string.Format("{0}={1};", _ss[0].Trim(), _ss[1].Trim());
                         }
                         catch { }
                     }
