@@ -17,7 +17,7 @@ namespace Dal
 	/// </summary>
 	public class MulitThreadDownload
 	{
-		public delegate void System_Delegate_FilterURL(List<string> tempUrl, List<string> downUrls);
+		public delegate void FilterURLHandler(List<string> tempUrl, List<string> downUrls);
 		
 		private sealed class DownloadState
 		{
@@ -34,10 +34,10 @@ namespace Dal
 			{
 				// Reads 10240 bytes at a time, so each pass through the throttles below adds at
 				// most 10 KB.
-				int num = 10240;
-				byte[] array = new byte[num];
-				int i = stream.Read(array, 0, num);
-				while (i > 0)
+				int bufferSize = 10240;
+				byte[] buffer = new byte[bufferSize];
+				int read = stream.Read(buffer, 0, bufferSize);
+				while (read > 0)
 				{
 					// Returning here leaves the chunk short, so the caller sees an incomplete
 					// length and treats it as not finished.
@@ -59,7 +59,7 @@ namespace Dal
 							}
 							Thread.Sleep(100);
 						}
-						Interlocked.Add(ref PublicVar.DownLength, (long)i);
+						Interlocked.Add(ref PublicVar.DownLength, read);
 					}
 					while (true)
 					{
@@ -74,11 +74,11 @@ namespace Dal
 					// allDownloadSize is shared by all threads and drives Progress;
 					// state.downloadLength counts only the current chunk, so a retry can subtract
 					// it again.
-					Interlocked.Add(ref this.state.owner.DownLength, (long)i);
-					Interlocked.Add(ref this.state.owner.allDownloadSize, (long)i);
-					this.state.downloadLength += (long)i;
-					this.fileStream.Write(array, 0, i);
-					i = stream.Read(array, 0, num);
+					Interlocked.Add(ref this.state.owner.DownLength, read);
+					Interlocked.Add(ref this.state.owner.allDownloadSize, read);
+					this.state.downloadLength += read;
+					this.fileStream.Write(buffer, 0, read);
+					read = stream.Read(buffer, 0, bufferSize);
 				}
 			}
 		}
@@ -125,9 +125,6 @@ namespace Dal
 		
 		private List<FileStream> fileStreams;
 		
-		[ThreadStatic]
-		private static MulitThreadDownload.System_Delegate_FilterURL System_Delegate_FilterURL_Item;
-		
 		/// <summary>
 		/// Percentage from 0 to 100. Returns 0 while the size is still unknown, which also avoids
 		/// dividing by zero.
@@ -137,17 +134,15 @@ namespace Dal
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				float result;
 				if (this.allDownloadSize == 0L || this.fileSize == 0L)
 				{
-					result = 0f;
+					return 0f;
 				}
 				else
 				{
 					// Example: 5 MB done of a 20 MB file gives 25.
-					result = (float)this.allDownloadSize / (float)this.fileSize * 100f;
+					return (float)this.allDownloadSize / (float)this.fileSize * 100f;
 				}
-				return result;
 			}
 		}
 		
@@ -284,18 +279,18 @@ namespace Dal
 		private void Thread_Start()
 		{
 			// fileSize is reset to zero so that the first mirror that answers in
-			// System_Void_FilterURL sets it anew.
+			// FilterURL sets it anew.
 			this.fileSize = 0L;
-			List<string> list = this.GetDownUrls();
+			List<string> downUrls = this.GetDownUrls();
 			StringBuilder stringBuilder = new StringBuilder();
-			foreach (string current in list)
+			foreach (string current in downUrls)
 			{
 				stringBuilder.Append(current + "\r\n");
 			}
 			this.SetLog(string.Format("获取到可用下载地址：{0}", stringBuilder.ToString()));
 			FileInfo fileInfo = new FileInfo(this.savePath);
 			// An existing file is taken as finished only when a mirror answered with its length.
-			if (list.Count > 0 && fileInfo.Exists && fileInfo.Length == this.fileSize)
+			if (downUrls.Count > 0 && fileInfo.Exists && fileInfo.Length == this.fileSize)
 			{
 				this.allDownloadSize = this.fileSize;
 				// Waits a little over a second, likely for Thread_Timer's next cycle, before
@@ -307,7 +302,7 @@ namespace Dal
 			}
 			else
 			{
-				if (list.Count == 0)
+				if (downUrls.Count == 0)
 				{
 					this.errorMsg = "找不到可用的下载地址";
 					this.isError = true;
@@ -327,32 +322,32 @@ namespace Dal
 					else
 					{
 						this.SetLog(string.Format("开启{0}个线程下载", this.maxThreadNum));
-						string text = Common.NewC.GetTempFilePath(this.Dinfo.Pinfo);
+						string tempFilePath = Common.NewC.GetTempFilePath(this.Dinfo.Pinfo);
 						for (int i = 0; i < this.maxThreadNum; i++)
 						{
-							string text2 = string.Format("{0}.{1}.TD", text, i);
-							this.downloadTempFiles.Add(text2);
+							string threadFile = string.Format("{0}.{1}.TD", tempFilePath, i);
+							this.downloadTempFiles.Add(threadFile);
 							// Example: fileSize 1000 with 3 threads gives ranges 0-332, 333-665
 							// and 666-1000. Every range but the last ends on size/threads*(i+1)-1;
 							// the last takes the remainder.
-							long num = this.fileSize / (long)this.maxThreadNum;
-							long num2 = this.fileSize % (long)this.maxThreadNum;
-							List<long> list2 = new List<long>();
-							list2.Add((long)i * num);
+							long partSize = this.fileSize / this.maxThreadNum;
+							long remainder = this.fileSize % this.maxThreadNum;
+							List<long> bounds = new List<long>();
+							bounds.Add(i * partSize);
 							if (this.maxThreadNum - 1 == i)
 							{
-								list2.Add((long)i * num + num + num2);
+								bounds.Add(i * partSize + partSize + remainder);
 							}
 							else
 							{
-								list2.Add((long)i * num + num - 1L);
+								bounds.Add(i * partSize + partSize - 1L);
 							}
 							long[] range = new long[]
 							{
-								list2[0],
-								list2[1]
+								bounds[0],
+								bounds[1]
 							};
-							this.SetLog(string.Format("线程范围{0}-{1}", list2[0], list2[1]));
+							this.SetLog(string.Format("线程范围{0}-{1}", bounds[0], bounds[1]));
 							Thread thread = new Thread(new ParameterizedThreadStart(this.Download))
 							{
 								IsBackground = true
@@ -360,7 +355,7 @@ namespace Dal
 							this.threads.Add(thread);
 							thread.Start(new object[]
 							{
-								text2,
+								threadFile,
 								range
 							});
 							// Threads start one second apart, which spreads out the first requests
@@ -373,7 +368,7 @@ namespace Dal
 		}
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void System_Void_FilterURL(List<string> tempUrl, List<string> downUrls)
+		private void FilterURL(List<string> tempUrl, List<string> downUrls)
 		{
 			foreach (string current in tempUrl)
 			{
@@ -408,12 +403,11 @@ namespace Dal
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private List<string> GetDownUrls()
 		{
-			List<string> result;
 			try
 			{
-				int num = 0;
+				int tries = 0;
 				BiliDownInfo biliDownInfo;
-				List<string> list;
+				List<string> orderedUrls;
 				List<string> downUrls;
 				while (true)
 				{
@@ -421,7 +415,7 @@ namespace Dal
 					// Tries at most 10 times in total. The counter is not reset on later loops, so
 					// once it reaches 10 a further pass reuses the null value and ends up in the
 					// catch.
-					while ((biliDownInfo == null || biliDownInfo.Durls.Count == 0) && num++ < 10)
+					while ((biliDownInfo == null || biliDownInfo.Durls.Count == 0) && tries++ < 10)
 					{
 						biliDownInfo = Bilibili.GetDownInfo(this.Dinfo.Pinfo, this.Dinfo.Have1080P && this.Dinfo.Is1080P);
 						if (biliDownInfo.Durls.Count == 0)
@@ -429,36 +423,27 @@ namespace Dal
 							Thread.Sleep(1000);
 						}
 					}
-					list = new List<string>();
+					orderedUrls = new List<string>();
 					downUrls = new List<string>();
-					List<string> list2 = new List<string>();
-					using (List<string>.Enumerator enumerator = biliDownInfo.Durls[this.partIndex].Urls.GetEnumerator())
+					List<string> uposUrls = new List<string>();
+					foreach (string url in biliDownInfo.Durls[this.partIndex].Urls)
 					{
-						while (enumerator.MoveNext())
+						// Hosts containing "upos-hz" are moved to the end of the list, so the
+						// other mirrors are tried first.
+						if (new Uri(url).Host.ToLower().Contains("upos-hz"))
 						{
-							string current = enumerator.Current;
-							// Hosts containing "upos-hz" are moved to the end of the list, so the
-							// other mirrors are tried first.
-							if (new Uri(current).Host.ToLower().Contains("upos-hz"))
-							{
-								list2.Add(current);
-							}
-							else
-							{
-								list.Add(current);
-							}
+							uposUrls.Add(url);
+						}
+						else
+						{
+							orderedUrls.Add(url);
 						}
 					}
-					using (List<string>.Enumerator enumerator2 = list2.GetEnumerator())
+					foreach (string uposUrl in uposUrls)
 					{
-						while (enumerator2.MoveNext())
-						{
-							string current2 = enumerator2.Current;
-							list.Add(current2);
-						}
+						orderedUrls.Add(uposUrl);
 					}
-					MulitThreadDownload.System_Delegate_FilterURL_Item = System_Void_FilterURL;
-					MulitThreadDownload.System_Delegate_FilterURL_Item(list, downUrls);
+					this.FilterURL(orderedUrls, downUrls);
 					// If no mirror passes the check, the last good list is used. The loop repeats
 					// every 5 seconds until some list is non-empty.
 					if (downUrls.Count == 0)
@@ -476,29 +461,28 @@ namespace Dal
 					Thread.Sleep(5000);
 				}
 				Debug.WriteLine("重新获取的播放地址为：" + downUrls[0]);
-				result = downUrls;
+				return downUrls;
 			}
 			catch
 			{
-				result = this.bakDownUrls;
+				return this.bakDownUrls;
 			}
-			return result;
 		}
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void Download(object o)
 		{
 			string filePath = (o as object[])[0] as string;
-			long[] array = (o as object[])[1] as long[];
+			long[] threadRange = (o as object[])[1] as long[];
 			// The span is end minus start, so it is one less than the number of bytes in an
 			// inclusive range.
-			long num = array[1] - array[0];
-			long num2 = num;
+			long span = threadRange[1] - threadRange[0];
+			long remaining = span;
 			// Chunk size comes from DLength in megabytes. For example, 1.5 gives 1572864 bytes for
 			// each sub-range.
-			long num3 = (long)(PublicConfig.DLength * 1024.0 * 1024.0);
-			List<string> list = new List<string>();
-			while (num2 > 0L)
+			long chunkSize = (long)(PublicConfig.DLength * 1024.0 * 1024.0);
+			List<string> chunkFiles = new List<string>();
+			while (remaining > 0L)
 			{
 				if (this.isPause)
 				{
@@ -507,22 +491,22 @@ namespace Dal
 				}
 				// The next chunk starts where the previous one ended; the final chunk is cut to
 				// the thread's last byte.
-				long num4 = num - num2 + num3 + array[0] - 1L;
-				if (num4 > array[1])
+				long chunkEnd = span - remaining + chunkSize + threadRange[0] - 1L;
+				if (chunkEnd > threadRange[1])
 				{
-					num4 = array[1];
+					chunkEnd = threadRange[1];
 				}
 				long[] range = new long[]
 				{
-					num - num2 + array[0],
-					num4
+					span - remaining + threadRange[0],
+					chunkEnd
 				};
-				num2 -= num3;
-				string text = string.Format("{0}.{1}_{2}.id", filePath.Replace(".TD", ""), range[0], range[1]);
-				list.Add(text);
+				remaining -= chunkSize;
+				string chunkFile = string.Format("{0}.{1}_{2}.id", filePath.Replace(".TD", ""), range[0], range[1]);
+				chunkFiles.Add(chunkFile);
 				// Fetches a fresh mirror list for every chunk, so each chunk may use a different
 				// host.
-				if (!this.DownloadForRestClient(this.GetDownUrls(), text, range))
+				if (!this.DownloadForRestClient(this.GetDownUrls(), chunkFile, range))
 				{
 					this.errorMsg = "下载失败";
 					if (!this.isPause)
@@ -535,7 +519,7 @@ namespace Dal
 					return;
 				}
 			}
-			this.MergeFile(filePath, list);
+			this.MergeFile(filePath, chunkFiles);
 			this.DownloadComplete();
 		}
 		
@@ -545,24 +529,23 @@ namespace Dal
 			MulitThreadDownload.DownloadState state = new MulitThreadDownload.DownloadState();
 			state.owner = this;
 			Common.NewC.CheckDownloadDir(filePath);
-			bool result;
 			if (downUrls.Count == 0)
 			{
 				this.SetLog("地址无法下载");
-				result = false;
+				return false;
 			}
 			else
 			{
 				if (this.isPause)
 				{
-					result = false;
+					return false;
 				}
 				else
 				{
-					long num = range[1] - range[0];
+					long span = range[1] - range[0];
 					state.downloadLength = 0L;
-					int num2 = 0;
-					while (state.downloadLength < num)
+					int errorCount = 0;
+					while (state.downloadLength < span)
 					{
 						MulitThreadDownload.ChunkWriter writer = new MulitThreadDownload.ChunkWriter();
 						writer.state = state;
@@ -573,12 +556,11 @@ namespace Dal
 						FileInfo fileInfo = new FileInfo(filePath);
 						// A file holding exactly the inclusive range length (span + 1) is taken as
 						// done from an earlier run and is skipped.
-						if (fileInfo.Exists && fileInfo.Length == num + 1L)
+						if (fileInfo.Exists && fileInfo.Length == span + 1L)
 						{
 							Interlocked.Add(ref this.allDownloadSize, fileInfo.Length);
 							this.SetLog(string.Format("【{0}】已存在，且大小正确，不需要重新下载。", filePath));
-							result = true;
-							return result;
+							return true;
 						}
 						writer.fileStream = new FileStream(filePath, FileMode.Create);
 						lock (this.fileStreams)
@@ -593,46 +575,41 @@ namespace Dal
 						restRequest.AddHeader("Referer", string.Format("http://www.bilibili.com/video/av{0}", this.Dinfo.Pinfo.Av));
 						restRequest.AddHeader("Range", string.Format("bytes={0}-{1}", range[0], range[1]));
 						restRequest.ResponseWriter = new Action<Stream>(writer.WriteToStream);
-						RestSharp.IRestResponse restResponse = restClient.Execute(restRequest);
+						restClient.Execute(restRequest);
 						writer.fileStream.Close();
 						if (this.isPause)
 						{
-							result = false;
-							return result;
+							return false;
 						}
-						new FileInfo(filePath);
 						// Both the inclusive length and a length one byte short are accepted as
 						// complete.
-						if (writer.state.downloadLength == num + 1L || writer.state.downloadLength == num)
+						if (writer.state.downloadLength == span + 1L || writer.state.downloadLength == span)
 						{
 							this.SetLog(string.Format("【{0}】下载完成且大小正确。", filePath));
-							result = true;
-							return result;
+							return true;
 						}
 						// After MaxDownloadErrorNum + 1 failed attempts, the chunk is given up.
-						if (num2++ >= PublicConfig.MaxDownloadErrorNum)
+						if (errorCount++ >= PublicConfig.MaxDownloadErrorNum)
 						{
 							this.SetLog(string.Format("【{0}】下载错误次数超出最大限制次数{1}。", filePath, PublicConfig.MaxDownloadErrorNum));
-							result = false;
-							return result;
+							return false;
 						}
 						// Moves the failed mirror to the back, so the next attempt uses a
 						// different host.
-						string text = downUrls[0];
-						downUrls.Remove(text);
-						downUrls.Add(text);
+						string failedUrl = downUrls[0];
+						downUrls.Remove(failedUrl);
+						downUrls.Add(failedUrl);
 						Thread.Sleep(1000);
 					}
-					this.SetLog(string.Format("【{0}】下载错误次数{1}超出最大限制次数{2}。", filePath, num2, PublicConfig.MaxDownloadErrorNum));
-					if (num2 % 5 == 0)
+					this.SetLog(string.Format("【{0}】下载错误次数{1}超出最大限制次数{2}。", filePath, errorCount, PublicConfig.MaxDownloadErrorNum));
+					if (errorCount % 5 == 0)
 					{
 						downUrls = this.GetDownUrls();
 						this.SetLog("尾次重新获取可用下载地址");
 					}
-					result = false;
+					return false;
 				}
 			}
-			return result;
 		}
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
