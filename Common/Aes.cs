@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Text;
-using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 
 namespace Common
@@ -12,7 +11,6 @@ namespace Common
         private static readonly string m_SaltValue = "unknown_19961021!3";
         private static readonly string m_PwdValue = "unknown_20110119!45";
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static string Encrypt_AES(string input)
         {
             byte[] srcBytes = System.Text.Encoding.UTF8.GetBytes(input);
@@ -40,7 +38,6 @@ namespace Common
         #endregion
 
         #region Decrypt
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static string Decrypt_AES(string input)
         {
             try

@@ -13,7 +13,6 @@ namespace Common
     /// </summary>
     public static class Cffmpeg
     {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool MerGer(List<string> Files, string ToFilesPath, long FileLength = 0, bool delFiles = false)
         {
             try
@@ -98,7 +97,6 @@ namespace Common
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static string ListToString(List<string> Files)
         {
             StringBuilder sb = new StringBuilder();
@@ -110,7 +108,6 @@ namespace Common
             return sb.ToString();
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool GetAudio(string FilesPath, string ToFilesPath, long Mp4FileLength)
         {
             NewC.CheckDownloadDir(ToFilesPath);
@@ -175,7 +172,6 @@ namespace Common
             catch { return false; }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void FormatMp4(string FilePath)
         {
             try
@@ -209,7 +205,6 @@ namespace Common
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void FlvToMp4(string FlvFilePath)
         {
             try
@@ -245,7 +240,6 @@ namespace Common
             { }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static bool Kill(string name)
         {
             try

@@ -21,7 +21,6 @@ namespace Common
         }
 
         #region 下载
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void DownFile(string Url, string FilePath, bool Gzip = false)
         {
             Process p = new Process();
@@ -35,7 +34,6 @@ namespace Common
 
         static Random Ran = new Random();
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool DownFile(string Url, string FilePath, long[] Range, int _av, double _p, int _type, out string outTempFileName, string newCurlPath = "")
         {
             outTempFileName = FilePath;
@@ -154,7 +152,6 @@ namespace Common
             return false;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static void DownForNet(string _downUrl, long[] ran, string tmpFileBlock, int TimeOut, int _av, double _p, int _type)
         {
             try
@@ -200,7 +197,6 @@ namespace Common
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static void SetLog(string Data, int _av, double _p, int _type)
         {
             // Sends the message to the shared per-item log.

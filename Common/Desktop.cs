@@ -1,14 +1,12 @@
 using System;
 using System.Windows.Forms;
 using IWshRuntimeLibrary;
-using System.Runtime.CompilerServices;
 
 namespace Common
 {
     public class Desktop
     {
         private readonly string lnkName;
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void CreateShortCut()
         {
             string strDeskTop = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
@@ -21,13 +19,11 @@ namespace Common
             shortcut.WindowStyle = 1;
             shortcut.Save();
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void RemoveShortCut()
         {
             string strDeskTop = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
             System.IO.File.Delete(strDeskTop + lnkName);
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public Desktop()
         {
             lnkName = "\\bili.live.lnk";

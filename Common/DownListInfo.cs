@@ -16,7 +16,6 @@ namespace Common
         private static List<JJDownInfo> _DownListInfo = new List<JJDownInfo>();
         public static List<Mode.JJDownInfo> DownListInfoList
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get
             {
                 // An empty list loads again from disk on each read, so a list that really is empty
@@ -29,7 +28,6 @@ namespace Common
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static void Init()
         {
             try
@@ -48,7 +46,6 @@ namespace Common
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void Set(Mode.JJDownInfo Info)
         {
             if (Start)
@@ -74,7 +71,6 @@ namespace Common
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void Del(Mode.JJDownInfo Info)
         {
             if (Start)
@@ -99,7 +95,6 @@ namespace Common
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         static void Save()
         {
             try

@@ -1,10 +1,7 @@
-using System.Runtime.CompilerServices;
-
 namespace Common
 {
     public static class Helper
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool DownloadXmlFile(string saveFilePath, int cid)
         {
             try
@@ -21,7 +18,6 @@ namespace Common
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static void GetAss(string XmlPath)
         {
             try

@@ -1,14 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Text;
 
 namespace Common
 {
     public static class History
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static void AddHistory(int Av, string Type, string Value)
         {
             try
@@ -35,7 +33,6 @@ namespace Common
             }
             catch { }
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static void DeleteAllHistory()
         {
             PublicVar.Histroy.Clear();
@@ -43,7 +40,6 @@ namespace Common
             SaveHistory();
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static void DeleteHistory(string Key)
         {
             PublicVar.Histroy.Remove(Key);
@@ -51,7 +47,6 @@ namespace Common
             SaveHistory();
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static void SaveHistory()
         {
             try

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Configuration;
-using System.Runtime.CompilerServices;
 using System.Text;
 
 namespace Common
@@ -26,7 +25,6 @@ namespace Common
 
         private static bool first = true;
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static string GetMsg(string Key)
         {
             try
@@ -48,7 +46,6 @@ namespace Common
             return "";
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static void Init()
         {
             try

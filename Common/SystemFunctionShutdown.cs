@@ -49,7 +49,6 @@ namespace Common
         [DllImport("user32.dll", EntryPoint = "SendMessage")]
         public static extern IntPtr SendMessage(IntPtr hWnd, uint msg, uint wParam, int lParam);
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static void DoExitWin(int DoFlag)
         {
             bool ok;
@@ -73,7 +72,6 @@ namespace Common
             CloseHandle(htok);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void Reboot()
         {
             // Flag 6 is reboot (2) plus force (4), so open applications are closed without
@@ -84,7 +82,6 @@ namespace Common
         /// <summary>
         /// 关机
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void PowerOff()
         {
             // Flag 12 is power off (8) plus force (4).
@@ -93,7 +90,6 @@ namespace Common
         /// <summary>
         /// 注销
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void LogOff()
         {
             // Flag 4 is force alone, which Windows treats as a forced log off.
@@ -102,7 +98,6 @@ namespace Common
         /// <summary>
         /// 关闭显示器
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void CloseMonitor()
         {
             // 0x112 is WM_SYSCOMMAND and 0xF170 is SC_MONITORPOWER; lParam 2 turns the display
@@ -113,7 +108,6 @@ namespace Common
         /// <summary>
         /// 打开显示器
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void OpenMonitor()
         {
             // lParam -1 for the same command turns the display back on.
@@ -123,7 +117,6 @@ namespace Common
         /// <summary>
         /// 强制关机
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void Shutdown()
         {
            // Flag 5 is shutdown (1) plus force (4).

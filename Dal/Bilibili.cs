@@ -4,7 +4,6 @@ namespace Dal
 	using Mode;
 	using System.Collections;
 	using System.Collections.Generic;
-	using System.Runtime.CompilerServices;
 
 	public static class Bilibili
 	{
@@ -12,7 +11,6 @@ namespace Dal
 		/// Asks the play-URL API for one part's addresses: each durl's url, then its backup_url.
 		/// Never null; Durls is empty when the request or its reply fails.
 		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static BiliDownInfo GetDownInfo(PInfo pinfo, bool is1080P)
 		{
 			try

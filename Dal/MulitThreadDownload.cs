@@ -7,7 +7,6 @@ namespace Dal
 	using System.Diagnostics;
 	using System.IO;
 	using System.Net;
-	using System.Runtime.CompilerServices;
 	using System.Text;
 	using System.Threading;
 	
@@ -29,7 +28,6 @@ namespace Dal
 		{
 			public FileStream fileStream;
 			public MulitThreadDownload.DownloadState state;
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal void WriteToStream(Stream stream)
 			{
 				// Reads 10240 bytes at a time, so each pass through the throttles below adds at
@@ -131,7 +129,6 @@ namespace Dal
 		/// </summary>
 		public float Progress
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				if (this.allDownloadSize == 0L || this.fileSize == 0L)
@@ -141,12 +138,11 @@ namespace Dal
 				else
 				{
 					// Example: 5 MB done of a 20 MB file gives 25.
-					return (float)this.allDownloadSize / (float)this.fileSize * 100f;
+					return (float)this.allDownloadSize / this.fileSize * 100f;
 				}
 			}
 		}
 		
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public MulitThreadDownload(string _savePath, JJDownInfo DInfo, int _partIndex = 0)
 		{
 			this.isPause = false;
@@ -181,7 +177,6 @@ namespace Dal
 			ServicePointManager.DefaultConnectionLimit = 1024;
 		}
 		
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void SetLog(string data)
 		{
 			try
@@ -193,7 +188,6 @@ namespace Dal
 			}
 		}
 		
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void Start()
 		{
 			this.SetLog(string.Format("开始下载：{0}。", this.savePath));
@@ -207,7 +201,6 @@ namespace Dal
 			}.Start();
 		}
 		
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void Stop()
 		{
 			try
@@ -246,7 +239,6 @@ namespace Dal
 			}
 		}
 		
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static void SetHeaderValue(WebHeaderCollection header, string name, string value)
 		{
 			System.Reflection.PropertyInfo property = typeof(WebHeaderCollection).GetProperty("InnerCollection", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
@@ -257,7 +249,6 @@ namespace Dal
 			}
 		}
 		
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void Thread_Timer()
 		{
 			// Runs until this download or the whole application exits, and clears the per-second
@@ -275,7 +266,6 @@ namespace Dal
 			}
 		}
 		
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void Thread_Start()
 		{
 			// fileSize is reset to zero so that the first mirror that answers in
@@ -367,7 +357,6 @@ namespace Dal
 			}
 		}
 		
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void FilterURL(List<string> tempUrl, List<string> downUrls)
 		{
 			foreach (string current in tempUrl)
@@ -400,7 +389,6 @@ namespace Dal
 			}
 		}
 		
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private List<string> GetDownUrls()
 		{
 			try
@@ -469,7 +457,6 @@ namespace Dal
 			}
 		}
 		
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void Download(object o)
 		{
 			string filePath = (o as object[])[0] as string;
@@ -523,7 +510,6 @@ namespace Dal
 			this.DownloadComplete();
 		}
 		
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private bool DownloadForRestClient(List<string> downUrls, string filePath, long[] range)
 		{
 			MulitThreadDownload.DownloadState state = new MulitThreadDownload.DownloadState();
@@ -612,7 +598,6 @@ namespace Dal
 			}
 		}
 		
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void DownloadComplete()
 		{
 			this.SetLog("某一线程下载完成");
@@ -630,7 +615,6 @@ namespace Dal
 			}
 		}
 		
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void MergeFile(string savePath, List<string> fileList)
 		{
 			Common.NewC.CheckDownloadDir(savePath);

@@ -4,12 +4,10 @@ namespace Dal
 	using Mode;
 	using System;
 	using System.Collections.Generic;
-	using System.Runtime.CompilerServices;
 	using System.Threading;
 	
 	public static class VideoApi
 	{
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static ReturnData GetMp3Url(int Cid)
 		{
 			// Returns Code 0 with empty text on any failure, including a missing JSON key.
@@ -53,7 +51,6 @@ namespace Dal
 			}
 		}
 		
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void analysisClick(int CID, int Type = 0)
 		{
 			new Thread(new ParameterizedThreadStart(VideoApi._analysisClick)).Start(new object[]
@@ -63,7 +60,6 @@ namespace Dal
 			});
 		}
 		
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static void _analysisClick(object o)
 		{
 			int cid = (int)(o as object[])[0];

@@ -6,7 +6,6 @@ namespace Dal.Properties
 	using System.Drawing;
 	using System.Globalization;
 	using System.Resources;
-	using System.Runtime.CompilerServices;
 	
 	[DebuggerNonUserCode, GeneratedCode("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
 	internal class Resources
@@ -15,7 +14,6 @@ namespace Dal.Properties
 		
 		private static CultureInfo resourceCulture;
 		
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal Resources()
 		{
 		}
@@ -23,7 +21,6 @@ namespace Dal.Properties
 		[EditorBrowsable(EditorBrowsableState.Advanced)]
 		internal static ResourceManager ResourceManager
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				if (object.ReferenceEquals(Dal.Properties.Resources.resourceMan, null))
@@ -38,12 +35,10 @@ namespace Dal.Properties
 		[EditorBrowsable(EditorBrowsableState.Advanced)]
 		internal static CultureInfo Culture
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				return Dal.Properties.Resources.resourceCulture;
 			}
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
 				Dal.Properties.Resources.resourceCulture = value;
@@ -52,7 +47,6 @@ namespace Dal.Properties
 		
 		internal static Bitmap Image
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				object @object = Dal.Properties.Resources.ResourceManager.GetObject(Lookup.StringLookup.ol99ukmDA(6852), Dal.Properties.Resources.resourceCulture);
@@ -62,7 +56,6 @@ namespace Dal.Properties
 		
 		internal static Bitmap ImageAlt
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				object @object = Dal.Properties.Resources.ResourceManager.GetObject(Lookup.StringLookup.ol99ukmDA(10292), Dal.Properties.Resources.resourceCulture);
@@ -72,7 +65,6 @@ namespace Dal.Properties
 		
 		internal static Bitmap Image0
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				object @object = Dal.Properties.Resources.ResourceManager.GetObject("0", Dal.Properties.Resources.resourceCulture);
@@ -82,7 +74,6 @@ namespace Dal.Properties
 		
 		internal static Bitmap Image1
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				object @object = Dal.Properties.Resources.ResourceManager.GetObject("1", Dal.Properties.Resources.resourceCulture);
@@ -92,7 +83,6 @@ namespace Dal.Properties
 		
 		internal static Bitmap Image2
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				object @object = Dal.Properties.Resources.ResourceManager.GetObject("2", Dal.Properties.Resources.resourceCulture);
@@ -102,7 +92,6 @@ namespace Dal.Properties
 		
 		internal static Bitmap Image3
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				object @object = Dal.Properties.Resources.ResourceManager.GetObject("3", Dal.Properties.Resources.resourceCulture);
@@ -112,7 +101,6 @@ namespace Dal.Properties
 		
 		internal static Bitmap Image4
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				object @object = Dal.Properties.Resources.ResourceManager.GetObject("4", Dal.Properties.Resources.resourceCulture);
@@ -122,7 +110,6 @@ namespace Dal.Properties
 		
 		internal static Bitmap Image5
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				object @object = Dal.Properties.Resources.ResourceManager.GetObject("5", Dal.Properties.Resources.resourceCulture);
@@ -132,7 +119,6 @@ namespace Dal.Properties
 		
 		internal static Bitmap Image6
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				object @object = Dal.Properties.Resources.ResourceManager.GetObject("6", Dal.Properties.Resources.resourceCulture);
@@ -142,7 +128,6 @@ namespace Dal.Properties
 		
 		internal static Bitmap Image7
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				object @object = Dal.Properties.Resources.ResourceManager.GetObject("7", Dal.Properties.Resources.resourceCulture);
@@ -152,7 +137,6 @@ namespace Dal.Properties
 		
 		internal static Bitmap Image8
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				object @object = Dal.Properties.Resources.ResourceManager.GetObject("8", Dal.Properties.Resources.resourceCulture);
@@ -162,7 +146,6 @@ namespace Dal.Properties
 		
 		internal static Bitmap Image9
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				object @object = Dal.Properties.Resources.ResourceManager.GetObject("9", Dal.Properties.Resources.resourceCulture);

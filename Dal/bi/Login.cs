@@ -7,7 +7,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Net;
-using System.Runtime.CompilerServices;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Web;
@@ -37,7 +36,6 @@ namespace Dal.bi
         /// <summary>
         /// 初始化SESSION
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         static void Init()
         {
             // The random rnd value makes each URL unique so no cached response is reused; only the
@@ -61,7 +59,6 @@ namespace Dal.bi
         /// 设置CookieConatiner对象
         /// </summary>
         /// <param name="Cookies"></param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static void SetCookie(CookieCollection Cookies)
         {
             // A response with no cookies leaves StrCookie as it was, so a second call cannot wipe
@@ -91,7 +88,6 @@ namespace Dal.bi
         /// </summary>
         /// <param name="hash">返回头部hash值</param>
         /// <returns>返回密匙字符串</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static string GetPublicKey(out string hash)
         {
             HttpWebRequest req = (HttpWebRequest)WebRequest.Create(string.Format("{0}passport.bilibili.com/login?act=getkey&rnd=", PublicConfig.HttpProt) + new Random().NextDouble().ToString());
@@ -117,7 +113,6 @@ namespace Dal.bi
         /// 获取Cookie值
         /// </summary>
         /// <param name="Url">Http请求地址</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static void GetCookie(string Url)
         {
             HttpWebRequest req = (HttpWebRequest)WebRequest.Create(Url);
@@ -137,7 +132,6 @@ namespace Dal.bi
         /// 获取验证码图片
         /// </summary>
         /// <returns>返回Bitmap对象</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static Bitmap GetVerCodeImage()
         {
             // Init must run first so the sid cookie exists before the captcha is fetched; the
@@ -174,7 +168,6 @@ namespace Dal.bi
         /// 获取移动端登录二维码
         /// </summary>
         /// <returns>返回Bitmap对象</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static Bitmap GetQrImage()
         {
             Init();
@@ -214,7 +207,6 @@ namespace Dal.bi
         /// 扫码登录，需要持续发送请求
         /// </summary>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static string GetLoginInfoHeart()
         {
             // oauthKey starts as an empty string, not null, so this branch runs even before
@@ -305,7 +297,6 @@ namespace Dal.bi
         /// <param name="chain"></param>
         /// <param name="errors"></param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static bool CheckValidationResult(object sender, X509Certificate certificate, System.Security.Cryptography.X509Certificates.X509Chain chain, System.Net.Security.SslPolicyErrors errors)
         {
             // Only certificates with no policy errors are accepted.
@@ -319,7 +310,6 @@ namespace Dal.bi
         /// <param name="Password">密码</param>
         /// <param name="Code">验证码</param>
         /// <returns>返回登录状态</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static string LoginBilibili(string UserName, string Password, string Code)
         {
             try
@@ -432,7 +422,6 @@ namespace Dal.bi
         /// <summary>
         /// 保存登录cookie
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static void SaveCookie()
         {
             try

@@ -3,7 +3,6 @@ using Mode;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Runtime.CompilerServices;
 
 namespace Dal.bi
 {
@@ -20,7 +19,6 @@ namespace Dal.bi
         /// <summary>
         /// 构造方法
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public User()
         {
             IsLogin = false;
@@ -37,7 +35,6 @@ namespace Dal.bi
         /// 获取用户信息
         /// </summary>
         /// <returns>返回BiliUserInfo类</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public BiliUserInfo GetUserInfo()
         {
             int true_num = 0;
